@@ -63,7 +63,7 @@ internal sealed class _SmallBasicProgram
             }
             gyrostraight();
             TextWindow.WriteLine(gyrovalue);
-            SmallBasicEV3Extension.LCD.Text(1, 0, 40, 2, Primitive.GetArrayValue(gyrovalue, 1));
+            SmallBasicEV3Extension.LCD.Text(1, 0, 40, 2, Primitive.GetArrayValue(gyrovalue, 0));
             SmallBasicEV3Extension.LCD.Text(1, 0, 0, 2, correction);
             SmallBasicEV3Extension.LCD.Text(1, 0, 20, 2, Primitive.GetArrayValue(error, 1));
         }
@@ -74,7 +74,7 @@ internal sealed class _SmallBasicProgram
 
     internal static void readval()
     {
-        gyrovalue = SmallBasicEV3Extension.Sensor.ReadRawValue(1, 0);
+        gyrovalue = Primitive.SetArrayValue(SmallBasicEV3Extension.Sensor.ReadRawValue(1, 0), gyrovalue, 0);
         rawvalue = SmallBasicEV3Extension.Sensor.ReadRaw(2, 3);
         rawvaluei = SmallBasicEV3Extension.Sensor.ReadRaw(3, 3);
         // Each total is the sum of the first three raw values read in mode 4.

@@ -1,0 +1,7 @@
+internal sealed class Program
+{
+    internal static void Main()
+    {
+        _SmallBasicProgram._Main();
+    }
+}
