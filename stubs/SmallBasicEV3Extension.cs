@@ -19,7 +19,8 @@ namespace SmallBasicEV3Extension
             if (line == null) Environment.Exit(0);
             string[] read = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             Primitive array = default;
-            for (int i = 0; i < int.Parse(values.ToString()); i++)
+            int count = int.Parse(values.ToString());
+            for (int i = 0; i < count; i++)
             {
                 array = Primitive.SetArrayValue(read.ElementAtOrDefault(i), array, i);
             }

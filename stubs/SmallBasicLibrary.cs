@@ -41,9 +41,10 @@ namespace Microsoft.SmallBasic.Library
 
         public static Primitive SetArrayValue(Primitive value, Primitive array, Primitive index)
         {
+            string key = index.ToString();
             var pairs = array.Pairs.ToList();
-            int at = pairs.FindIndex(pair => pair.Key == index.ToString());
-            var set = new KeyValuePair<string, Primitive>(index.ToString(), value);
+            int at = pairs.FindIndex(pair => pair.Key == key);
+            var set = new KeyValuePair<string, Primitive>(key, value);
             if (at < 0) pairs.Add(set); else pairs[at] = set;
             return new Primitive(null, pairs.ToArray());
         }
