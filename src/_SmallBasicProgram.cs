@@ -63,7 +63,7 @@ internal sealed class _SmallBasicProgram
             }
             gyrostraight();
             TextWindow.WriteLine(gyrovalue);
-            SmallBasicEV3Extension.LCD.Text(1, 0, 40, 2, Primitive.GetArrayValue(gyrovalue, 0));
+            SmallBasicEV3Extension.LCD.Text(1, 0, 40, 2, gyrovalue);
             SmallBasicEV3Extension.LCD.Text(1, 0, 0, 2, correction);
             SmallBasicEV3Extension.LCD.Text(1, 0, 20, 2, Primitive.GetArrayValue(error, 1));
         }
@@ -74,7 +74,7 @@ internal sealed class _SmallBasicProgram
 
     internal static void readval()
     {
-        gyrovalue = Primitive.SetArrayValue(SmallBasicEV3Extension.Sensor.ReadRawValue(1, 0), gyrovalue, 0);
+        gyrovalue = SmallBasicEV3Extension.Sensor.ReadRawValue(1, 0);
         rawvalue = SmallBasicEV3Extension.Sensor.ReadRaw(2, 3);
         rawvaluei = SmallBasicEV3Extension.Sensor.ReadRaw(3, 3);
         // Each total is the sum of the first three raw values read in mode 4.
@@ -101,7 +101,7 @@ internal sealed class _SmallBasicProgram
         readval();
         // Index 1 holds the rotation-sensor controller state and index 0 the colour-sensor
         // controller state, so the two routines never share error, integral or derivative.
-        error = Primitive.SetArrayValue(Primitive.GetArrayValue(gyrovalue, 0), error, 1);
+        error = Primitive.SetArrayValue(gyrovalue, error, 1);
         // Halving the old sum each pass makes this a decaying sum: a constant error of 4 settles
         // near 8 rather than growing without bound.
         intergal = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 1) + Primitive.GetArrayValue(intergal, 1) * 0.5, intergal, 1);

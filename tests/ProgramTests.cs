@@ -40,7 +40,7 @@ public class ProgramTests
     public void GyroReadingSteersMotorsWithinTheClampAndShowsOnConsoleAndLcd()
     {
         var (console, brick, exitCode) = Run("1\n0 0 0\n0 0 0\n4\n0 0 0\n0 0 0\n-2\n0 0 0\n0 0 0\n");
-        Assert.Equal(new[] { "0=1;", "0=4;", "0=-2;" }, console);
+        Assert.Equal(new[] { "1", "4", "-2" }, console);
         Assert.Equal(new[]
         {
             "Motor B 70 C -30", "LCD 0,40: 1", "LCD 0,0: 20", "LCD 0,20: 1",
