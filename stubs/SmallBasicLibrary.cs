@@ -36,8 +36,11 @@ namespace Microsoft.SmallBasic.Library
 
         public static bool ConvertToBoolean(Primitive value) => string.Equals(value.text, "True", StringComparison.OrdinalIgnoreCase);
 
-        public static Primitive GetArrayValue(Primitive array, Primitive index) =>
-            array.Pairs.FirstOrDefault(pair => pair.Key == index.ToString()).Value;
+        public static Primitive GetArrayValue(Primitive array, Primitive index)
+        {
+            string key = index.ToString();
+            return array.Pairs.FirstOrDefault(pair => pair.Key == key).Value;
+        }
 
         public static Primitive SetArrayValue(Primitive value, Primitive array, Primitive index)
         {
