@@ -13,7 +13,7 @@ internal sealed class _SmallBasicProgram
     private static Primitive kp;
     private static Primitive ki;
     private static Primitive kd;
-    private static Primitive intergal;
+    private static Primitive integral;
     private static Primitive count;
     private static Primitive b_degree;
     private static Primitive rawvalue;
@@ -43,7 +43,7 @@ internal sealed class _SmallBasicProgram
         kp = Primitive.SetArrayValue(20, kp, 1);
         ki = Primitive.SetArrayValue(0, ki, 1);
         kd = Primitive.SetArrayValue(0, kd, 1);
-        intergal = Primitive.SetArrayValue(0, intergal, 0);
+        integral = Primitive.SetArrayValue(0, integral, 0);
         count = Primitive.SetArrayValue(0, count, 0);
         count = Primitive.SetArrayValue(0, count, 1);
         b_degree = 0;
@@ -87,9 +87,9 @@ internal sealed class _SmallBasicProgram
         // Error is the summed red, green and blue of the sensor on port 2 minus 220, so readings
         // above the threshold give a positive correction.
         error = Primitive.SetArrayValue(Primitive.GetArrayValue(lightval, 0) - Primitive.GetArrayValue(totalrgbth, 0), error, 0);
-        intergal = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 0) + Primitive.GetArrayValue(intergal, 0) * 0.5, intergal, 0);
+        integral = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 0) + Primitive.GetArrayValue(integral, 0) * 0.5, integral, 0);
         derivative = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 0) - Primitive.GetArrayValue(last_error, 0), derivative, 0);
-        correction = Primitive.GetArrayValue(error, 0) * Primitive.GetArrayValue(kp, 0) + Primitive.GetArrayValue(derivative, 0) * Primitive.GetArrayValue(kd, 0) + Primitive.GetArrayValue(intergal, 0) * Primitive.GetArrayValue(ki, 0);
+        correction = Primitive.GetArrayValue(error, 0) * Primitive.GetArrayValue(kp, 0) + Primitive.GetArrayValue(derivative, 0) * Primitive.GetArrayValue(kd, 0) + Primitive.GetArrayValue(integral, 0) * Primitive.GetArrayValue(ki, 0);
         // Each side is clamped to -100..100; with tp 50, a correction of 70 gives 100 and -20, so
         // the clamp trims only one side.
         SmallBasicEV3Extension.Motor.StartSync("BC", Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) + correction, 100), -(Primitive)100), Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) - correction, 100), -(Primitive)100));
@@ -104,9 +104,9 @@ internal sealed class _SmallBasicProgram
         error = Primitive.SetArrayValue(gyrovalue, error, 1);
         // Halving the old sum each pass makes this a decaying sum: a constant error of 4 settles
         // near 8 rather than growing without bound.
-        intergal = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 1) + Primitive.GetArrayValue(intergal, 1) * 0.5, intergal, 1);
+        integral = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 1) + Primitive.GetArrayValue(integral, 1) * 0.5, integral, 1);
         derivative = Primitive.SetArrayValue(Primitive.GetArrayValue(error, 1) - Primitive.GetArrayValue(last_error, 1), derivative, 1);
-        correction = Primitive.GetArrayValue(error, 1) * Primitive.GetArrayValue(kp, 1) + Primitive.GetArrayValue(derivative, 1) * Primitive.GetArrayValue(kd, 1) + Primitive.GetArrayValue(intergal, 1) * Primitive.GetArrayValue(ki, 1);
+        correction = Primitive.GetArrayValue(error, 1) * Primitive.GetArrayValue(kp, 1) + Primitive.GetArrayValue(derivative, 1) * Primitive.GetArrayValue(kd, 1) + Primitive.GetArrayValue(integral, 1) * Primitive.GetArrayValue(ki, 1);
         // Positive correction speeds up the first output and slows the second, which steers the
         // robot back toward a zero reading.
         SmallBasicEV3Extension.Motor.StartSync("BC", Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) + correction, 100), -(Primitive)100), Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) - correction, 100), -(Primitive)100));
