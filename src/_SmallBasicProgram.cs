@@ -92,7 +92,7 @@ internal sealed class _SmallBasicProgram
         correction = Primitive.GetArrayValue(error, 0) * Primitive.GetArrayValue(kp, 0) + Primitive.GetArrayValue(derivative, 0) * Primitive.GetArrayValue(kd, 0) + Primitive.GetArrayValue(integral, 0) * Primitive.GetArrayValue(ki, 0);
         // Each side is clamped to -100..100; with tp 50, a correction of 70 gives 100 and -20, so
         // the clamp trims only one side.
-        SmallBasicEV3Extension.Motor.StartSync("BC", Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) + correction, 100), -(Primitive)100), Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) - correction, 100), -(Primitive)100));
+        SmallBasicEV3Extension.Motor.StartSync("BC", Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) + correction, 100), -100), Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) - correction, 100), -100));
         last_error = error;
     }
 
@@ -109,7 +109,7 @@ internal sealed class _SmallBasicProgram
         correction = Primitive.GetArrayValue(error, 1) * Primitive.GetArrayValue(kp, 1) + Primitive.GetArrayValue(derivative, 1) * Primitive.GetArrayValue(kd, 1) + Primitive.GetArrayValue(integral, 1) * Primitive.GetArrayValue(ki, 1);
         // Positive correction speeds up the first output and slows the second, which steers the
         // robot back toward a zero reading.
-        SmallBasicEV3Extension.Motor.StartSync("BC", Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) + correction, 100), -(Primitive)100), Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) - correction, 100), -(Primitive)100));
+        SmallBasicEV3Extension.Motor.StartSync("BC", Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) + correction, 100), -100), Math.Max(Math.Min(Primitive.GetArrayValue(tp, 0) - correction, 100), -100));
         // Copies the whole array, so the next derivative sees this pass's error at the same index.
         last_error = error;
     }
